@@ -10,6 +10,7 @@ public class SceneController : MonoBehaviour
    public void ShowLoading()
     {
         sceneManager.ShowLoading();
+        sceneManager.init();
     }
 
     /// <summary>

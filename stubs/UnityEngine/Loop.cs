@@ -90,6 +90,8 @@ namespace UnityEngine
             doomed.Add(obj);
         }
 
+        internal static T[] Find<T>() where T : Component => components.OfType<T>().Where(Live).ToArray();
+
         static bool Live(Component c) =>
             !c.destroyed && c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled);
 

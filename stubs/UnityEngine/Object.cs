@@ -56,6 +56,8 @@ namespace UnityEngine
             EngineLoop.Destroy(obj);
         }
 
+        public static T[] FindObjectsOfType<T>() where T : Component => EngineLoop.Find<T>();
+
         static GameObject Root(Object original) => original is Component c ? c.gameObject : (GameObject)original;
 
         // Maps every object of the original hierarchy to its clone, while the clone is built.
@@ -84,6 +86,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(Transform original, Transform parent)
         {
+            List<Transform> children = original.children.ToList();
             var copy = new GameObject(original.name) { active = original.gameObject.activeSelf };
             if (original is RectTransform)
             {
@@ -100,7 +103,7 @@ namespace UnityEngine
                 copy.transform.parentTransform = parent;
                 parent.children.Add(copy.transform);
             }
-            foreach (Transform child in original.children)
+            foreach (Transform child in children)
             {
                 CloneTree(child, copy.transform);
             }
