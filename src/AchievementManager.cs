@@ -256,7 +256,7 @@ public class AchievementManager : MonoBehaviour
         }
         if (!saveData.unlockBoostN2InAGame && AchievementData.BoostN2InAGame <= saveData.pointBoostN2InAGame)
         {
-            Achieve(out saveData.unlockBoostN2InAGame, "Boost 5 Times");
+            Achieve(out saveData.unlockBoostN2InAGame, "Boost 9 Times in a row");
         }
     }
     public void checkScoreN3()
@@ -281,7 +281,7 @@ public class AchievementManager : MonoBehaviour
     }
     public void AchieveTheme9()
     {
-        AchieveQuiet(out saveData.unlockClearAll, "Buy Theme9");
+        AchieveQuiet(out saveData.unlockBoostN2InAGame, "Buy Theme9");
         SaveData();
         gameManager.sceneManager.setTheme("9");
         gameManager.sceneManager.setUnlockScene();
