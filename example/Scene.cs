@@ -139,7 +139,7 @@ public class Scene
         detectBottom.size = new Vector2(20, 4);
         detectBottom.isTrigger = true;
         var boostDestination = Make("boostDestination", cameraObject.transform).transform;
-        boostDestination.localPosition = new Vector3(0, -4, 10);
+        boostDestination.localPosition = new Vector3(0, 3, 10);
         var adCamera = Make("AdCamera", null);
         adCamera.AddComponent<Camera>();
         adCamera.AddComponent<ADManager>();
@@ -583,7 +583,7 @@ public class Scene
         lines.Add(string.Format("theme: {0}  background: {1}  colours: theme{2}", gm.theme, gm.BackGround.GetComponent<Image>().sprite?.name, AnimatorPlayer.theme));
         if (song)
         {
-            lines.Add(string.Format("music: {0} {1}  volume {2:F2}", song.clip?.name ?? "none", song.isPlaying ? "playing" : "stopped", song.volume));
+            lines.Add(string.Format("music: {0} {1}  volume {2:F2}", song.clip?.name ?? "none", song.isPlaying ? "playing" : song.time > 0 ? "paused" : "stopped", song.volume));
         }
         if (gm.ball)
         {
@@ -672,7 +672,7 @@ public class Scene
                 break;
             case "fall":
                 error = Fall();
-                Frame();
+                Wait(2);
                 break;
             default:
                 return "commands: show, wait N, tap, hold, release, click NAME, toggle NAME, key escape, land, land pad, fall, quit";

@@ -131,7 +131,9 @@ namespace UnityEngine
             Time.deltaTime = delta;
             Time.time += delta;
             Broadcast("Update");
-            foreach (Coroutine coroutine in coroutines.ToList())
+            // Waiting coroutines resume newest first, as the engine does, so that of several copies
+            // the oldest has the last word.
+            foreach (Coroutine coroutine in Enumerable.Reverse(coroutines.ToList()))
             {
                 if (coroutine.done || coroutine.owner.destroyed || !coroutine.owner.gameObject.activeInHierarchy)
                 {
@@ -168,7 +170,7 @@ namespace UnityEngine
                 {
                     Remove(child.gameObject);
                 }
-                foreach (Component component in gameObject.components)
+                foreach (Component component in gameObject.components.ToList())
                 {
                     Remove(component);
                 }

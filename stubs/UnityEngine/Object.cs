@@ -74,7 +74,7 @@ namespace UnityEngine
                 {
                     foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (!field.IsNotSerialized)
+                        if ((field.Attributes & FieldAttributes.NotSerialized) == 0)
                         {
                             field.SetValue(pair.Value, Remap(field.GetValue(pair.Key)));
                         }
