@@ -366,7 +366,7 @@ namespace UnityEngine
         static string Root => Environment.GetEnvironmentVariable("UNITY_DATA") ?? Path.Combine(AppContext.BaseDirectory, "Data");
         static string Folder(string path) => Directory.CreateDirectory(path).FullName;
 
-        public static string dataPath => Folder(Path.Combine(Root, "Assets"));
+        public static string dataPath => Path.GetDirectoryName(streamingAssetsPath);
         public static string streamingAssetsPath => Folder(Path.Combine(Root, "Assets", "StreamingAssets"));
         public static string persistentDataPath => Folder(Path.Combine(Root, "persistent"));
 

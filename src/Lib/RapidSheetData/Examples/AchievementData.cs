@@ -30,6 +30,7 @@ namespace Lib.RapidSheetData.Examples {
             str.AppendFormat("<b>ScoreN:</b> {0}\n", ScoreN);
             str.AppendFormat("<b>PlayN:</b> {0}\n", PlayN);
             str.AppendFormat("<b>BoostNInAGame:</b> {0}\n", BoostNInAGame);
+            str.AppendFormat("<b>BoostN2InAGame:</b> {0}\n", BoostN2InAGame);
             str.AppendFormat("<b>ScoreN2:</b> {0}\n", ScoreN2);
             str.AppendFormat("<b>ExactN:</b> {0}\n", ExactN);
             str.AppendFormat("<b>NoBoostTillN:</b> {0}\n", NoBoostTillN);
