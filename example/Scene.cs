@@ -525,6 +525,8 @@ public class Scene
         }
         var point = new Vector2(x, target.transform.position.y + 0.4f);
         ball.transform.position = new Vector3(x, point.y + 0.4f, 0);
+        // The ball rose through the block's Check trigger before it came down on the block.
+        ball.SendMessage("OnTriggerExit2D", target.GetComponentsInChildren<BoxCollider2D>(true).First(c => c.name == "Check"));
         ball.SendMessage("OnCollisionEnter2D", new Collision2D { collider = target.GetComponent<BoxCollider2D>(), contacts = new[] { new ContactPoint2D { point = point } } });
         target.SendMessage("OnCollisionEnter2D", new Collision2D { collider = ball.GetComponent<PolygonCollider2D>(), contacts = new[] { new ContactPoint2D { point = point } } });
         return null;
@@ -604,7 +606,6 @@ public class Scene
         if (camera.GetComponent<ColorCorrectionCurves>().enabled) effects.Add("negative");
         if (camera.GetComponent<CameraShake>().shake > 0) effects.Add("shake");
         if (OnScreen<VisualizerScript>().Any()) effects.Add("visualizer");
-        if (effectManager.Eff_Danger.isPlaying) effects.Add("danger");
         if (effectManager.Eff_Title_Opening.isPlaying) effects.Add("title opening");
         if (effectManager.Eff_Title_Lock_Off.isPlaying) effects.Add("lock off");
         if (effectManager._Achieve.currentState != null && effectManager._Achieve.GetCurrentAnimatorStateInfo(0).normalizedTime < 1) effects.Add("banner");
