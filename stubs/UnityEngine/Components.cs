@@ -57,17 +57,17 @@ namespace UnityEngine
         public Vector2 velocity;
         public float angularVelocity;
         public float gravityScale = 1f;
-        public float mass = 1f;
         public RigidbodyType2D bodyType;
 
         /// <summary>
-        /// Changes the velocity as one fixed step of the force would; only dynamic bodies move.
+        /// Changes the velocity as one fixed step of the force would on a body of mass 1; only
+        /// dynamic bodies move.
         /// </summary>
         public void AddForce(Vector2 force)
         {
             if (bodyType == RigidbodyType2D.Dynamic)
             {
-                velocity += force * (Time.fixedDeltaTime / mass);
+                velocity += force * Time.fixedDeltaTime;
             }
         }
 
@@ -75,7 +75,7 @@ namespace UnityEngine
         {
             if (bodyType == RigidbodyType2D.Dynamic)
             {
-                angularVelocity += torque * Time.fixedDeltaTime / mass * Mathf.Rad2Deg;
+                angularVelocity += torque * Time.fixedDeltaTime * Mathf.Rad2Deg;
             }
         }
     }
@@ -134,7 +134,6 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         public float normalizedTime;
-        public float length;
     }
 
     /// <summary>
@@ -183,7 +182,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
         {
             float length = current == null ? 1f : current.length;
-            return new AnimatorStateInfo { normalizedTime = seconds / length, length = length };
+            return new AnimatorStateInfo { normalizedTime = seconds / length };
         }
 
         public bool IsInTransition(int layer) => false;
@@ -245,15 +244,14 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
+        int samples;
+        int frequency;
 
         public float length => frequency == 0 ? 0f : (float)samples / frequency;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
         }
     }
 

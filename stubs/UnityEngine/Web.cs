@@ -23,13 +23,11 @@ namespace UnityEngine
         public WWW(string url)
         {
             this.url = url;
-            bytes = LocalFile.Read(url, out string failure) ?? new byte[0];
-            error = failure;
+            bytes = LocalFile.Read(url, out _) ?? new byte[0];
         }
 
         public bool isDone => true;
         public byte[] bytes { get; }
-        public string error { get; }
         public string text => Encoding.UTF8.GetString(bytes);
 
         /// <summary>
@@ -113,7 +111,6 @@ namespace UnityEngine.Networking
     {
         internal byte[] bytes = new byte[0];
 
-        public byte[] data => bytes;
         public string text => System.Text.Encoding.UTF8.GetString(bytes);
     }
 
@@ -125,7 +122,7 @@ namespace UnityEngine.Networking
     {
     }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         readonly string url;
 
@@ -135,7 +132,8 @@ namespace UnityEngine.Networking
         }
 
         public DownloadHandler downloadHandler { get; set; }
-        public string error { get; private set; }
+        string error;
+
         public bool isNetworkError => error != null;
         public bool isHttpError => false;
 
@@ -148,10 +146,6 @@ namespace UnityEngine.Networking
                 downloadHandler.bytes = bytes;
             }
             return new UnityWebRequestAsyncOperation();
-        }
-
-        public void Dispose()
-        {
         }
     }
 }
