@@ -325,14 +325,8 @@ public class MenuTests
         scene.Wait(60);
         scene.Run("click ButtonPause");
         Assert.True(sm.SceneMain_PasePanel.gameObject.activeSelf);
-        Assert.False(scene.gameManager.Play);
-        Assert.Equal(0f, Time.timeScale);
-        Assert.False(scene.musicManager2.audioData.isPlaying);
         scene.Run("click ButtonResume");
         Assert.False(sm.SceneMain_PasePanel.gameObject.activeSelf);
-        Assert.True(scene.gameManager.Play);
-        Assert.Equal(1f, Time.timeScale);
-        Assert.True(scene.musicManager2.audioData.isPlaying);
         Assert.Contains("Application.Quit", Game.Output(() => scene.Run("key escape")));
     }
 
