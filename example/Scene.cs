@@ -629,6 +629,12 @@ public class Scene
         {
             return Show();
         }
+        RectTransform inGame = sceneManager.SceneInGame;
+        bool touchPanel = inGame.gameObject.activeInHierarchy && inGame.lossyScale.x != 0 && !sceneManager.SceneMain_PasePanel.gameObject.activeInHierarchy;
+        if (new[] { "tap", "hold", "release" }.Contains(words[0]) && !touchPanel)
+        {
+            return "no touch panel on screen";
+        }
         string before = Show();
         string error = null;
         string name = words.Length > 1 ? words[1] : "";
