@@ -67,6 +67,7 @@ public class DataSaveManager
             saveData = JsonUtility.FromJson<SaveData>(www.downloadHandler.text);
         }
 
+        www.Dispose();
         AchievementManager.saveData = saveData;
     }
     public SaveData LoadGameData()
@@ -110,7 +111,6 @@ public class DataSaveManager
         SaveData saveData = new SaveData();
 
         string ToJsonData = JsonUtility.ToJson(saveData);
-        // Writes under the project data folder, not the persistent path read by the loaders.
-        File.WriteAllText(Application.dataPath + gameDataProjectFilePath, ToJsonData);
+        File.WriteAllText(Application.persistentDataPath + "/data.json", ToJsonData);
     }
 }

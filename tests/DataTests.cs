@@ -81,7 +81,7 @@ public class DataTests
     }
 
     [Fact]
-    public void MissingOrEmptySaveLoadsFreshDefaultsAndResetWritesThemToStreamingAssets()
+    public void MissingOrEmptySaveLoadsFreshDefaultsAndResetWritesThemWhereTheLoadersRead()
     {
         Game.Folder();
         EngineLoop.Reset();
@@ -96,8 +96,9 @@ public class DataTests
         File.WriteAllText(SaveFile(), "");
         Assert.Equal(fresh, Json(manager.LoadGameData2()));
 
+        manager.SaveGameData(new SaveData { MaxLevel = 9 });
         manager.ResetSaveData();
-        Assert.Equal(fresh, File.ReadAllText(Path.Combine(Application.dataPath, "StreamingAssets", "data.json")));
+        Assert.Equal(fresh, Json(manager.LoadGameData()));
     }
 
     [Fact]

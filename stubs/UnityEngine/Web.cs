@@ -122,7 +122,7 @@ namespace UnityEngine.Networking
     {
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         readonly string url;
 
@@ -146,6 +146,10 @@ namespace UnityEngine.Networking
                 downloadHandler.bytes = bytes;
             }
             return new UnityWebRequestAsyncOperation();
+        }
+
+        public void Dispose()
+        {
         }
     }
 }
