@@ -58,6 +58,8 @@ public class GameManager : MonoBehaviour
     public Text ScoreText;
     public int boostModifier;
     public bool onBoost = false;
+    bool boostMoving = false;
+    static System.Random randomSource = new System.Random();
     bool PlayScoreChangeEnable = true;
     public Transform boostDestination;
     public bool ignoreBlock = false;
@@ -384,11 +386,11 @@ public class GameManager : MonoBehaviour
                 buildBlock();
             }
 
-            // These coroutines are started again on every physics step while their flag holds, so
-            // several copies can run at once.
+            // Each camera move runs as one copy: Move_CameraFast1 clears its flag, and Move_Boost
+            // starts again only once its copy has ended, as a pause ends it.
             if (cameraFallFast1 && !onBoost)
                 StartCoroutine(Move_CameraFast1());
-            if (onBoost)
+            if (onBoost && !boostMoving)
                 StartCoroutine(Move_Boost());
 
             if (onBoost)
@@ -425,6 +427,7 @@ public class GameManager : MonoBehaviour
 
     IEnumerator Move_Boost()
     {
+        boostMoving = true;
         cameraFallFast1 = false;
         float t = 0;
         float Min = camera.transform.position.y;
@@ -440,9 +443,11 @@ public class GameManager : MonoBehaviour
                                                        Mathf.Lerp(Min, Max, EaseOutQuad), camera.transform.position.z);
             yield return null;
         }
+        boostMoving = false;
     }
     IEnumerator Move_CameraFast1()
     {
+        cameraFallFast1 = false;
         float t = 0;
         float Min = camera.transform.position.y;
         float Max = targetVector.y;
@@ -586,9 +591,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public bool getBoost()
     {
-        // Each call creates a new time-seeded System.Random, so calls close together can return
-        // the same value.
-        System.Random rand = new System.Random();
+        System.Random rand = randomSource;
         float probability = 0f;
         if (buildLevel > 10)
         {
@@ -635,7 +638,7 @@ public class GameManager : MonoBehaviour
             }
 
 
-            System.Random rand = new System.Random();
+            System.Random rand = randomSource;
 
             if (buildLevel < 30)
             {
@@ -665,7 +668,7 @@ public class GameManager : MonoBehaviour
 
     Sprite getRandomBlockImage(int theme)
     {
-        if (new System.Random().Next(0, 2) == 0) return blockImages[(theme - 1) * 2];
+        if (randomSource.Next(0, 2) == 0) return blockImages[(theme - 1) * 2];
         else return blockImages[(theme - 1) * 2 + 1];
     }
 
