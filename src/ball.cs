@@ -202,12 +202,12 @@ public class ball : MonoBehaviour
         {
             eulerAngle = Mathf.Lerp(0, 10, eulerAngle);
         }
-        if (0.5 < eulerAngle && eulerAngle < 1)
+        else if (0.5 < eulerAngle && eulerAngle < 1)
         {
             eulerAngle = Mathf.Lerp(-10, 0, eulerAngle);
         }
         Debug.Log(eulerAngle);
-        Sprite_Box.transform.localRotation = Quaternion.Euler(Eff_Action_Canvas.transform.rotation.x, Eff_Action_Canvas.transform.rotation.y, eulerAngle);
+        Sprite_Box.transform.localRotation = Quaternion.Euler(Eff_Action_Canvas.transform.rotation.eulerAngles.x, Eff_Action_Canvas.transform.rotation.eulerAngles.y, eulerAngle);
         Eff_Action_Canvas.transform.position = transform.position;
     }
 

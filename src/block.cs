@@ -10,6 +10,7 @@ using Random = System.Random;
 /// </summary>
 public class block : MonoBehaviour
 {
+    static Random randomSource = new Random();
     public bool moveSlerp;
     public bool moveNormal;
     public float currentT;
@@ -213,7 +214,7 @@ public class block : MonoBehaviour
     IEnumerator Move_Routine(float blockWidth)
     {
         Camera camera = gameManager.camera;
-        Random ramdom = new Random();
+        Random ramdom = randomSource;
         // Random starting phase in [0, 0.99]. Level 0 starts at 0.5, where currentT is 0.5, the
         // middle of the screen.
         float t = ramdom.Next(0, 100) / 100.0f;
@@ -461,7 +462,7 @@ public class block : MonoBehaviour
         // Width is truncated to whole units. Example: width 4 gives random.Next(-10, 10), an
         // offset in [-1.0, 0.9] in steps of 0.1. Below width 2 the pad is centered.
         int width = (int)this.GetComponent<SpriteRenderer>().size.x;
-        Random random = new Random();
+        Random random = randomSource;
         float xPos=0f;
         if (width>=2)
         {
