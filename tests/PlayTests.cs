@@ -202,6 +202,10 @@ public class PlayTests
         scene.Frame();
         Assert.Equal(1, AchievementManager.BoostCount);
         Assert.Equal(32, gm.level);
+        // A pause ends the camera's climb; a resume starts it again.
+        scene.Run("click ButtonPause");
+        scene.Wait(30);
+        scene.Run("click ButtonResume");
 
         WaitFor(scene, () => !gm.onBoost);
         Assert.InRange(scene.camera.transform.position.y, 31 * 5 - 0.1f, 31 * 5 + 0.5f);
