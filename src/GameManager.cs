@@ -231,6 +231,7 @@ public class GameManager : MonoBehaviour
     {
         CameraNegativeOff();
         SlowMotionOff();
+        camera.GetComponent<CameraShake>().ShakeOff();
 
         effectManager.VisualizerOff();
         soundManager.PlaySound_2();
@@ -528,8 +529,13 @@ public class GameManager : MonoBehaviour
     IEnumerator Wait()
     {
         // This delay is in scaled time, and slow motion runs at 0.1, so it lasts about 1.5 real
-        // seconds.
+        // seconds. A play exited meanwhile keeps its normal time and no shake.
         yield return new WaitForSeconds(0.15f);
+        if (!Play)
+        {
+            PlayScoreChangeEnable = true;
+            yield break;
+        }
         SlowMotionOff();
         PlayScoreChangeEnable = true;
 

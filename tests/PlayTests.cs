@@ -383,6 +383,24 @@ public class PlayTests
     }
 
     [Fact]
+    public void ExitDuringABoostLeavesNoShakeOrSlowTimeForTheMenuAndTheNextPlay()
+    {
+        Scene scene = ToBlock10();
+        Vector3 rest = scene.shake.localPosition;
+        scene.Run("tap");
+        Assert.Null(scene.Land(true));
+        scene.Run("click ButtonPause");
+        scene.Run("click ButtonExit");
+        scene.Wait(120);
+        Assert.Equal(1f, Time.timeScale);
+        scene.Run("click ButtonPlay");
+        scene.Wait(60);
+        scene.Run("land");
+        scene.Wait(30);
+        Assert.Equal(rest, scene.shake.localPosition);
+    }
+
+    [Fact]
     public void EffectsFollowTouchesLandingsAchievementsAndTheTheme()
     {
         Scene scene = Game.Menu(new SaveData { unlockScoreN = true });
