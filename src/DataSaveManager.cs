@@ -33,13 +33,11 @@ public class DataSaveManager
         if (FromJsonData != "")
         {
             Debug.Log(FromJsonData);
-            SaveData saveData = JsonUtility.FromJson<SaveData>(FromJsonData);
-            return saveData;
+            return JsonUtility.FromJson<SaveData>(FromJsonData);
         }
         else
         {
-            SaveData saveData = new SaveData();
-            return saveData;
+            return new SaveData();
         }
     }
     /// <summary>
@@ -79,13 +77,11 @@ public class DataSaveManager
         {
             String FromJsonData = File.ReadAllText(filePath);
             Debug.Log(FromJsonData);
-            SaveData saveData = JsonUtility.FromJson<SaveData>(FromJsonData);
-            return saveData;
+            return JsonUtility.FromJson<SaveData>(FromJsonData);
         }
         else
         {
-            SaveData saveData = new SaveData();
-            return saveData;
+            return new SaveData();
         }
     }
 

@@ -97,7 +97,7 @@ public class GameManager : MonoBehaviour
     {
         if (!onBoost)
         {
-            ball.GetComponent<ball>().TouchStart();
+            ball.TouchStart();
         }
 
     }
@@ -105,7 +105,7 @@ public class GameManager : MonoBehaviour
     {
         if (!onBoost)
         {
-            ball.GetComponent<ball>().TouchEnd();
+            ball.TouchEnd();
         }
 
     }
@@ -421,8 +421,7 @@ public class GameManager : MonoBehaviour
     {
         foreach (Collider2D bc in BlockCollider)
         {
-            BoxCollider2D coll = (BoxCollider2D)bc;
-            coll.enabled = true;
+            bc.enabled = true;
         }
     }
 
@@ -597,7 +596,6 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public bool getBoost()
     {
-        System.Random rand = randomSource;
         float probability = 0f;
         if (buildLevel > 10)
         {
@@ -621,7 +619,7 @@ public class GameManager : MonoBehaviour
             
             return true;
         }
-            if (probability > rand.Next(0, 100))
+            if (probability > randomSource.Next(0, 100))
             return true;
         return false;
     }
@@ -644,8 +642,6 @@ public class GameManager : MonoBehaviour
             }
 
 
-            System.Random rand = randomSource;
-
             if (buildLevel < 30)
             {
                 return 1;
@@ -653,11 +649,11 @@ public class GameManager : MonoBehaviour
             else if (30 <= buildLevel && buildLevel < 100)
             {
                 // The upper bound is exclusive, so this gives 1 or 2.
-                return rand.Next(1, 3);
+                return randomSource.Next(1, 3);
             }
             else if (100 <= buildLevel && buildLevel < 300)
             {
-                return rand.Next(sizeTarget - 2, sizeTarget + 1);
+                return randomSource.Next(sizeTarget - 2, sizeTarget + 1);
             }
         }
         return 7;
@@ -711,7 +707,7 @@ public class GameManager : MonoBehaviour
         {
             block.GetComponent<block>().direction = 0;
             block.GetComponent<block>().move = false;
-            block.GetComponent<block>().transform.position = new Vector2(0, block.GetComponent<block>().transform.position.y);
+            block.transform.position = new Vector2(0, block.transform.position.y);
             foreach (Transform t in block.transform)
             {
                 if (t.name == "BoostGameObject")

@@ -329,7 +329,7 @@ public class ball : MonoBehaviour
                 other.transform.parent.GetComponent<BoxCollider2D>().enabled = true;
                 foreach (BoxCollider2D item in other.transform.parent.GetComponentsInChildren<BoxCollider2D>())
                 {
-                    item.GetComponent<BoxCollider2D>().enabled = true;
+                    item.enabled = true;
                 }
             }
         }

@@ -130,7 +130,7 @@ public class block : MonoBehaviour
                 {
                     if (item.name!="Check")
                     {
-                        item.GetComponent<BoxCollider2D>().enabled = false;
+                        item.enabled = false;
                     }
                 }
             } else if (transform.position.y+1f < gameManager.ball.transform.position.y)
@@ -140,7 +140,7 @@ public class block : MonoBehaviour
                 {
                     if (item.name != "Check")
                     {
-                        item.GetComponent<BoxCollider2D>().enabled = true;
+                        item.enabled = true;
                     }
                 }
             }
@@ -214,10 +214,9 @@ public class block : MonoBehaviour
     IEnumerator Move_Routine(float blockWidth)
     {
         Camera camera = gameManager.camera;
-        Random ramdom = randomSource;
         // Random starting phase in [0, 0.99]. Level 0 starts at 0.5, where currentT is 0.5, the
         // middle of the screen.
-        float t = ramdom.Next(0, 100) / 100.0f;
+        float t = randomSource.Next(0, 100) / 100.0f;
         if (level == 0)
         {
             t = 0.5f;
@@ -459,14 +458,13 @@ public class block : MonoBehaviour
 
     public void setBoost()
     {
-        // Width is truncated to whole units. Example: width 4 gives random.Next(-10, 10), an
+        // Width is truncated to whole units. Example: width 4 gives randomSource.Next(-10, 10), an
         // offset in [-1.0, 0.9] in steps of 0.1. Below width 2 the pad is centered.
         int width = (int)this.GetComponent<SpriteRenderer>().size.x;
-        Random random = randomSource;
         float xPos=0f;
         if (width>=2)
         {
-             xPos = random.Next(-((width - 2) * 10) / 2, ((width - 2) * 10) / 2)/10f;
+             xPos = randomSource.Next(-((width - 2) * 10) / 2, ((width - 2) * 10) / 2)/10f;
         }
         // Example: xPos 0.5 gives a range from 0.2 to 0.6.
         boostStartX = xPos*0.4f -0.4f;
