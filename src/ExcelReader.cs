@@ -26,7 +26,7 @@ public class ExcelReader
 
     public Hashtable readData(string category)
     {
-        Hashtable houseData = new Hashtable();
+        Hashtable categoryData = new Hashtable();
         StringReader strReader = new StringReader(ExcelString);
         string buf = "";
 
@@ -46,7 +46,7 @@ public class ExcelReader
                         Debug.Log(buf.Split(',')[0] + ":" + buf.Split(',')[1]);
                         // Hashtable.Add throws on a duplicate key, and a row with no comma fails
                         // at index [1]. Either error is logged and then rethrown.
-                        houseData.Add(buf.Split(',')[0], buf.Split(',')[1]);
+                        categoryData.Add(buf.Split(',')[0], buf.Split(',')[1]);
 
                     }
                     catch (Exception e)
@@ -63,7 +63,7 @@ public class ExcelReader
             buf = strReader.ReadLine();
         }
 
-        return houseData;
+        return categoryData;
 
     }
     bool checkStart(string input, string category)

@@ -436,11 +436,10 @@ public class GameManager : MonoBehaviour
         while (camera.transform.position.y <= Max - 0.1f && Play)
         {
             t += Time.deltaTime * 0.3f;
-            // Despite its name, this is a cosine ease-in-out. It rises from 0 at t = 0 to 1 at t =
-            // 0.5, then falls back.
-            float EaseOutQuad = (-Mathf.Cos(Mathf.PI * t * 2) + 1) / 2;
+            // A cosine ease-in-out: it rises from 0 at t = 0 to 1 at t = 0.5, then falls back.
+            float easeInOut = (-Mathf.Cos(Mathf.PI * t * 2) + 1) / 2;
             camera.transform.position = new Vector3(camera.transform.position.x,
-                                                       Mathf.Lerp(Min, Max, EaseOutQuad), camera.transform.position.z);
+                                                       Mathf.Lerp(Min, Max, easeInOut), camera.transform.position.z);
             yield return null;
         }
         boostMoving = false;
@@ -454,9 +453,9 @@ public class GameManager : MonoBehaviour
         while (camera.transform.position.y <= Max - 0.1f)
         {
             t += Time.deltaTime * 1.2f;
-            float EaseOutQuad = (-Mathf.Cos(Mathf.PI * t * 2) + 1) / 2;
+            float easeInOut = (-Mathf.Cos(Mathf.PI * t * 2) + 1) / 2;
             camera.transform.position = new Vector3(camera.transform.position.x,
-                                                       Mathf.Lerp(Min, Max, EaseOutQuad), camera.transform.position.z);
+                                                       Mathf.Lerp(Min, Max, easeInOut), camera.transform.position.z);
 
             // Re-reads the target each frame so a levelUp during the move retargets it.
             Max = targetVector.y;
@@ -475,9 +474,9 @@ public class GameManager : MonoBehaviour
         while (camera.transform.position.y >= Max + 1 && Play)
         {
             t += Time.deltaTime;
-            float EaseOutQuad = (-Mathf.Cos(Mathf.PI * t * 2) + 1) / 2;
+            float easeInOut = (-Mathf.Cos(Mathf.PI * t * 2) + 1) / 2;
             camera.transform.position = new Vector3(camera.transform.position.x,
-                                                       Mathf.Lerp(Min, Max, EaseOutQuad), camera.transform.position.z);
+                                                       Mathf.Lerp(Min, Max, easeInOut), camera.transform.position.z);
 
             Max = targetVector.y - 2;
             yield return null;
@@ -682,18 +681,18 @@ public class GameManager : MonoBehaviour
         block.transform.parent = blockParent.transform;
         int blockSize =getRandomSize();
         // Larger sizes make narrower platforms. Size 1 gives a width of 4.5, and size 7 gives 1.5.
-        float sizeTarget = buildBlockWidth - (blockSize * 0.5f);
+        float blockWidth = buildBlockWidth - (blockSize * 0.5f);
         buildLevel++;
         block.name = "block" + buildLevel;
-        block.GetComponent<SpriteRenderer>().size = new Vector2(sizeTarget, 0.8f);
+        block.GetComponent<SpriteRenderer>().size = new Vector2(blockWidth, 0.8f);
         block.GetComponent<SpriteRenderer>().sprite = getRandomBlockImage(theme);
-        block.GetComponent<BoxCollider2D>().size = new Vector2(sizeTarget, 0.1065944f);
+        block.GetComponent<BoxCollider2D>().size = new Vector2(blockWidth, 0.1065944f);
         block.GetComponent<BoxCollider2D>().offset = new Vector2(0, 0.3467028f);
 
         foreach (Transform ch in block.transform)
         {
             if (ch.name == "Collider")
-                ch.GetComponent<BoxCollider2D>().size = new Vector2(sizeTarget, 0.8f);
+                ch.GetComponent<BoxCollider2D>().size = new Vector2(blockWidth, 0.8f);
         }
 
         block.AddComponent<block>().instantiate(this, effectManager, effectManager.getFallEffect(theme), block, level, false, 1f, 1f);

@@ -408,43 +408,43 @@ public class SceneManager : MonoBehaviour
     /// </summary>
     public void setUnlockScene()
     {
-        ArrayList BooleanList = new ArrayList();
+        ArrayList unlockedThemes = new ArrayList();
 
         if(AchievementManager.saveData.unlockDefault)
         {
-            BooleanList.Add(1);
+            unlockedThemes.Add(1);
         }
         if(AchievementManager.saveData.unlockScoreN)
         {
-            BooleanList.Add(2);
+            unlockedThemes.Add(2);
         }
         if (AchievementManager.saveData.unlockPlayN)
         {
-            BooleanList.Add(3);
+            unlockedThemes.Add(3);
         }
         if (AchievementManager.saveData.unlockBoostNInAGame)
         {
-            BooleanList.Add(4);
+            unlockedThemes.Add(4);
         }
         if (AchievementManager.saveData.unlockScoreN2)
         {
-            BooleanList.Add(5);
+            unlockedThemes.Add(5);
         }
         if (AchievementManager.saveData.unlockExactN)
         {
-            BooleanList.Add(6);
+            unlockedThemes.Add(6);
         }
         if (AchievementManager.saveData.unlockNoBoostTillN)
         {
-            BooleanList.Add(7);
+            unlockedThemes.Add(7);
         }
         if (AchievementManager.saveData.unlockScoreN3)
         {
-            BooleanList.Add(8);
+            unlockedThemes.Add(8);
         }
         if (AchievementManager.saveData.unlockBoostN2InAGame)
         {
-            BooleanList.Add(9);
+            unlockedThemes.Add(9);
         }
 
         // Theme numbers 1 to BackgroundPanels.Length; only 1 to 9 get listeners.
@@ -556,7 +556,7 @@ public class SceneManager : MonoBehaviour
             }
         }
 
-        foreach (int x in BooleanList)
+        foreach (int x in unlockedThemes)
         {
             // Listeners are added each time this runs; a second call would stack duplicate
             // handlers.
@@ -571,9 +571,9 @@ public class SceneManager : MonoBehaviour
         {
             // Picks among unlocked themes only; the list is never empty while unlockDefault stays
             // true.
-            int randInt = new System.Random().Next(0, BooleanList.Count);
+            int randInt = new System.Random().Next(0, unlockedThemes.Count);
             Debug.Log("셔플값:" + randInt);
-            setTheme("" + BooleanList[randInt]);
+            setTheme("" + unlockedThemes[randInt]);
         }
         else
         {

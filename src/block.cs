@@ -31,7 +31,7 @@ public class block : MonoBehaviour
     public bool button;
     public float preHeight;
     public float fallLimit;
-    private GameObject blockTransform;
+    private GameObject blockObject;
     public int level;
     public bool captured;
     private bool speical;
@@ -52,13 +52,13 @@ public class block : MonoBehaviour
     public float T;
     public float lerpTime = 1f;
 
-    public void instantiate(GameManager gameManager,EffectManager effectManager, GameObject FallEffect, GameObject blockPrefab, int level, bool speical, float width, float speed)
+    public void instantiate(GameManager gameManager,EffectManager effectManager, GameObject FallEffect, GameObject blockObject, int level, bool speical, float width, float speed)
     {
         gameManager.BlockCollider.Add(GetComponent<BoxCollider2D>());
         this.gameManager = gameManager;
         this.effectManager = effectManager;
         this.FallEffectObject = FallEffect;
-        this.blockTransform = blockPrefab;
+        this.blockObject = blockObject;
         this.level = level;
         this.captured = false;
         this.speical = speical;
@@ -71,8 +71,8 @@ public class block : MonoBehaviour
         attached = false;
         move = true;
         boostActivated = false;
-        // Danger and Boost children are found by exact name among blockPrefab's children.
-        foreach (Transform child in blockTransform.transform)
+        // Danger and Boost children are found by exact name among blockObject's children.
+        foreach (Transform child in blockObject.transform)
         {
             if (child.name == "DangerGameObject")
             {
@@ -211,7 +211,7 @@ public class block : MonoBehaviour
         }
     }
 
-    IEnumerator Move_Routine(float blockWidth)
+    IEnumerator Move_Routine(float halfWidth)
     {
         Camera camera = gameManager.camera;
         // Random starting phase in [0, 0.99]. Level 0 starts at 0.5, where currentT is 0.5, the
@@ -242,9 +242,9 @@ public class block : MonoBehaviour
             }
             // Bounds are recomputed each frame from the camera, so the block follows the view and
             // keeps half its width inside each edge.
-            float xLength = camera.ViewportToWorldPoint(new Vector3(1f, 1 ,camera.nearClipPlane)).x - blockWidth;
-            float xLengthMin = camera.ViewportToWorldPoint(new Vector3(0f, 1, camera.nearClipPlane)).x + blockWidth;
-            transform.position = new Vector3(Mathf.Lerp(xLengthMin,xLength,currentT), transform.position.y, transform.position.z);
+            float xMax = camera.ViewportToWorldPoint(new Vector3(1f, 1 ,camera.nearClipPlane)).x - halfWidth;
+            float xMin = camera.ViewportToWorldPoint(new Vector3(0f, 1, camera.nearClipPlane)).x + halfWidth;
+            transform.position = new Vector3(Mathf.Lerp(xMin,xMax,currentT), transform.position.y, transform.position.z);
             
             yield return null;
         }
@@ -325,10 +325,10 @@ public class block : MonoBehaviour
         foreach (var item in this.markers)
         {
             float ballXpoint = item.transform.position.x;
-            // Child index 1 of blockTransform is taken as the pad position, so child order
+            // Child index 1 of blockObject is taken as the pad position, so child order
             // matters. A marker within 0.4 units of it on x counts as a hit.
-            float gr = blockTransform.transform.GetChild(1).position.x;
-            if (gr-0.4f <= ballXpoint && ballXpoint <= gr+0.4f)
+            float padX = blockObject.transform.GetChild(1).position.x;
+            if (padX-0.4f <= ballXpoint && ballXpoint <= padX+0.4f)
             {
                 return true;
             }
@@ -418,7 +418,7 @@ public class block : MonoBehaviour
         // The danger effect starts only while cameraFallSlow is set.
         if (other.transform.name == "detectBottom" && gameManager.cameraFallSlow)
         {
-            effectManager.StartDanger(blockTransform);
+            effectManager.StartDanger(blockObject);
         }
     }
     
